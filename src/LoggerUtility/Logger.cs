@@ -60,7 +60,7 @@ namespace LoggerUtility
                 {//not find WebMethodAttribute , using caller method name
                     if (stackTrace.FrameCount > 0)
                     {
-                        StackFrame sf = stackTrace.GetFrame(0);
+                        StackFrame sf = stackTrace.GetFrame(2);
                         if (sf != null)
                         {
                             MethodBase mb = sf.GetMethod();

@@ -48,6 +48,12 @@ namespace LoggerUtility.Tests
         {
             Logger.Error("", "failed");
         }
+        [Fact]
+        public void ErrorWithoutNameNamesCaller()
+        {
+            Logger.Error("", "failed");
+            Assert.Equal("LoggerUtility.Tests.LoggerTests.ErrorWithoutNameNamesCaller", LastEvent().LookupProperty("MethodName"));
+        }
         class ForwardedRequest : SimpleWorkerRequest
         {
             public ForwardedRequest() : base("/", "/", "", "", TextWriter.Null) { }
